@@ -24,9 +24,8 @@ namespace Solronor.Devices
 			get
 			{
                 Assembly test = System.Reflection.Assembly.GetExecutingAssembly();
-				// The file is expected beside the assembly; the "\.." step climbs from the
-				// assembly file name to its folder.
-				return test.Location + @"\..\definice.xml";
+				// The file is expected in the assembly's folder.
+				return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(test.Location), "definice.xml");
 			}
 		}
 

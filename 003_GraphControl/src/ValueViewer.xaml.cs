@@ -30,7 +30,7 @@ namespace GraphControl
 
         internal override void ValueChanged(MeasureNode node, decimal value, ValueErrors error)
         {
-            if (error == ValueErrors.Ok)
+            if (error == ValueErrors.None)
             {
 
                 // Both bounds are inclusive, so a value equal to a limit is shown normally.

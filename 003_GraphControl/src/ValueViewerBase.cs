@@ -68,17 +68,17 @@ namespace GraphControl
         {
             switch (error)
             {
-                case ValueErrors.BadRegsCount:
+                case ValueErrors.BadRegisterCount:
                     return "Špatný počet registrů";
-                case ValueErrors.BadRequest:
+                case ValueErrors.CommandException:
                     return "Neznámý příkaz";
-                case ValueErrors.Exception:
+                case ValueErrors.InputOutOfRange:
                     return "Vstup mimo rozsah";
-                case ValueErrors.FunctionNotSupported:
+                case ValueErrors.UnknownFunction:
                     return "Neznámá funkce";
                 case ValueErrors.Stop:
                     return "Zastaveno";
-                case ValueErrors.UnknownDevice:
+                case ValueErrors.Identify:
                     return "Identifikace";
                 default:
                     return "Chyba";

@@ -22,7 +22,7 @@ namespace GraphControl
 
         internal override void ValueChanged(MeasureNode node, decimal value, ValueErrors error)
         {
-            if (error == ValueErrors.Ok)
+            if (error == ValueErrors.None)
             {
 
                 if (value < MinimalValue || value > MaximalValue)

@@ -4,8 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Solronor;
 using Solronor.Devices;
-using Solronor.ViewerBase;
-using Solronor.Viewers;
 using Solronor.MeasureControl;
 using Solronor.BusController;
 

@@ -293,10 +293,10 @@ namespace DradeZa
 			ValueViewerBase viewer;
 			switch (type)
 			{
-				case ViewerType.progressVertical:
+				case ViewerType.ViewerProgressVertical:
 					viewer = new ViewerProgressVertical();
 					break;
-				case ViewerType.progress:
+				case ViewerType.ViewerProgressHorizontal:
 					viewer = new ValueViewerProgress();
 					break;
 				// Any other viewer type falls back to the plain value display.
