@@ -94,7 +94,9 @@ namespace DradeZa
 			// settings and saving stay available.
 			rbStart.IsEnabled = !state;
 			rbOpen.IsEnabled = !state;
+			rmOpen.IsEnabled = !state;
 			rbNew.IsEnabled = !state;
+			rmNew.IsEnabled = !state;
 			rbBus.IsEnabled = !state;
 			rbNodes.IsEnabled = !state;
 			rbBusNew.IsEnabled = !state;
@@ -447,7 +449,7 @@ namespace DradeZa
 		/// </summary>
 		private void Hyperlink_Click(object sender, RoutedEventArgs e)
 		{
-			System.Diagnostics.Process.Start(((Hyperlink)sender).NavigateUri.ToString());
+			System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(((Hyperlink)sender).NavigateUri.ToString()) { UseShellExecute = true });
 		}
 
 		/// <summary>

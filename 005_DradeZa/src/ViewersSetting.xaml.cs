@@ -88,8 +88,9 @@ namespace DradeZa
                 if (!decimal.TryParse(tMax.Text, out value)) throw new ApplicationException("Nepodařilo se překódovat maximální hodnotu na číslo");
                 View.MaximalValue = value;
 
-                View.ViewerType = (ViewerType)cElement.SelectedItem;
+                // NodeID goes first, so a display rebuilt for a new type is built on the new node.
                 View.NodeID = ((MeasureNode)cNode.SelectedItem).ID;
+                View.ViewerType = (ViewerType)cElement.SelectedItem;
 
                 
 
