@@ -218,7 +218,7 @@ namespace Solronor.Devices
             }
             catch (BadRegisterCountException e)
             {
-                SetValue(ValueErrors.UnknownError);
+                SetValue(ValueErrors.BadRegisterCount);
             }
             catch (Solronor.BusController.CommandException e)
             {
