@@ -36,6 +36,20 @@ namespace DradeZa.Tests
             }
         }
 
+        [Theory]
+        [InlineData(new byte[] { 1, 0x01, 1, 5, 0x91, 0x8B })]
+        [InlineData(new byte[] { 1, 0x06, 0, 1, 0, 3, 0x98, 0x0B })]
+        public void RepliesToOtherFunctionsAreReadWhole(byte[] reply)
+        {
+            var bus = OpenBus(Fixture.PtyPair("reply" + reply[1], out var deviceEnd));
+            using (var device = new SerialPort(deviceEnd))
+            {
+                device.Open();
+                device.Write(reply, 0, reply.Length);
+                Assert.Equal(reply[..^2], bus.RecieveBytes());
+            }
+        }
+
         [Fact]
         public void PortSettingsAreLockedWhileOpen()
         {

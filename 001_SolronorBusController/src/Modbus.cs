@@ -221,7 +221,7 @@ namespace Solronor.BusController
 
                 // Replies to these functions carry a byte count, followed by that many data bytes
                 // and then two CRC bytes.
-                if (answer[1] == 0x03 || answer[1] == 0x04 || answer[1] == 0x11)
+                if (answer[1] == 0x01 || answer[1] == 0x02 || answer[1] == 0x03 || answer[1] == 0x04 || answer[1] == 0x11)
                 {
                     byte count = (byte)_port.ReadByte();
                     answer.Add(count);
@@ -239,6 +239,12 @@ namespace Solronor.BusController
                     answer.Add((byte)_port.ReadByte());
                     answer.Add((byte)_port.ReadByte());
 
+                }
+                else if (answer[1] == 0x05 || answer[1] == 0x06 || answer[1] == 0x0F || answer[1] == 0x10)
+                {
+                    // Write replies echo the start register and the value or count, then the CRC.
+                    for (int i = 0; i < 6; i++)
+                        answer.Add((byte)_port.ReadByte());
                 }
                 else
                 {

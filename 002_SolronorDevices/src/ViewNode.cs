@@ -103,7 +103,7 @@ namespace Solronor.Devices
                 _getnodecallback = value;
                 // The viewer is attached again to whatever node the new lookup returns for the
                 // current ID.
-                if (viewer != null)
+                if (_getnodecallback != null && viewer != null)
                     viewer.SetNode(_getnodecallback(_nodeid),this );
             }
         }

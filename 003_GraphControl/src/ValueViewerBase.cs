@@ -148,11 +148,12 @@ namespace GraphControl
         }
 
         /// <summary>
-        /// Detaches value updates before notifying listeners. Needs SetNode first.
+        /// Detaches value and name updates before notifying listeners. Needs SetNode first.
         /// </summary>
         public void OnDestroy()
         {
             _Node.OnValueChange -= this.ValueChangedSafe;
+            _Node.OnNameChanged -= this.NameChanged;
             if (DestroyHandler != null)
                 DestroyHandler(this, new EventArgs());
         }

@@ -119,17 +119,20 @@ namespace Solronor.MeasureControl
                 // last viewer.
                 vystup.Append(DateTime.Now.ToString());
                 vystup.Append(";");
-                foreach (ViewNode vn in Viewers)
-                {
-                    vystup.Append(vn.CSVData());
-                    vystup.Append(";");
-                }
+                // Viewers are added and removed on the UI thread, so the list is locked while read.
+                lock (Viewers)
+                    foreach (ViewNode vn in Viewers)
+                    {
+                        vystup.Append(vn.CSVData());
+                        vystup.Append(";");
+                    }
                 wr.WriteLine(vystup.ToString());
                 wr.Close();
             }
             catch (Exception ex)
             {
                 CatchException(ex);
+                if (wr != null) wr.Close();
             }
         }
 
@@ -299,7 +302,7 @@ namespace Solronor.MeasureControl
         {
             viewer.GetNodeCallback = new GetNodeByIDDelegate(GetNode);
             viewer.GetViewerCallback = GetViewAction;
-            Viewers.Add(viewer);
+            lock (Viewers) Viewers.Add(viewer);
         }
 
         public void AddBus(BusControllerBase bus)
@@ -355,7 +358,7 @@ namespace Solronor.MeasureControl
         {
             viewer.Mark(false);
             viewer.Delete();
-            Viewers.Remove(viewer);
+            lock (Viewers) Viewers.Remove(viewer);
         }
 
     }

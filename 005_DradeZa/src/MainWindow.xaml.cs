@@ -157,14 +157,21 @@ namespace DradeZa
 		/// <param name="path">File to save data into</param>
 		private void SaveMeasurement(string path)
 		{
-			var serializer = new XmlSerializer(Measurement.GetType());
-			using (TextWriter writer = new StreamWriter(path, false))
+			try
 			{
-				serializer.Serialize(writer, Measurement);
+				var serializer = new XmlSerializer(Measurement.GetType());
+				using (TextWriter writer = new StreamWriter(path, false))
+				{
+					serializer.Serialize(writer, Measurement);
+				}
+				// Title and path change only if the write completed without throwing.
+				this.Title = "DradeZa - " + path;
+				currentPath = path;
 			}
-			// Title and path change only if the write completed without throwing.
-			this.Title = "DradeZa - " + path;
-			currentPath = path;
+			catch (Exception ex)
+			{
+				MessageBox.Show("Uložení souboru se nezdařilo\r\n" + ex.Message, "Uložení souboru", MessageBoxButton.OK, MessageBoxImage.Error);
+			}
 		}
 
 		/// <summary>

@@ -53,7 +53,7 @@ namespace DradeZa
             }
             catch (ApplicationException exc)
             {
-                MessageBox.Show(exc.ToString(), "Nastavení", MessageBoxButton.OK, MessageBoxImage.Stop);
+                MessageBox.Show(exc.Message, "Nastavení", MessageBoxButton.OK, MessageBoxImage.Stop);
             }
             catch (Exception)
             {

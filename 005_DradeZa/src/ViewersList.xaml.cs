@@ -15,6 +15,7 @@ namespace DradeZa
         private void RefreshItems(){
             if (LastSelected != null){
                 LastSelected.Mark(false);
+                LastSelected = null;
             }
             lViews.Items.Clear();
             foreach (Solronor.Devices.ViewNode node in Measurement.Viewers){

@@ -77,16 +77,16 @@ namespace DradeZa
 
                 if (cNode.SelectedItem == null || cElement.SelectedItem == null) throw new ApplicationException("Všechny vybírací položky musí být nastavené");
 
-                decimal value;
+                decimal value, maximum;
 
 
-                // Each value is stored as soon as it parses, so a bad maximum leaves the new
-                // minimum already on View.
+                // Both values are parsed before either is stored, so a bad maximum leaves View
+                // unchanged.
                 if (!decimal.TryParse(tMin.Text, out value)) throw new ApplicationException("Nepodařilo se překódovat minimální hodnotu na číslo");
-                View.MinimalValue = value;
+                if (!decimal.TryParse(tMax.Text, out maximum)) throw new ApplicationException("Nepodařilo se překódovat maximální hodnotu na číslo");
 
-                if (!decimal.TryParse(tMax.Text, out value)) throw new ApplicationException("Nepodařilo se překódovat maximální hodnotu na číslo");
-                View.MaximalValue = value;
+                View.MinimalValue = value;
+                View.MaximalValue = maximum;
 
                 // NodeID goes first, so a display rebuilt for a new type is built on the new node.
                 View.NodeID = ((MeasureNode)cNode.SelectedItem).ID;

@@ -67,14 +67,14 @@ namespace DradeZa.BusSetting
         {
             try
             {
-                if (bus.isOpen)
-                {
-                    bus.Close();
-                }
-
                 if (cPort.SelectedItem == null || cParity.SelectedItem == null || cStopBits.SelectedItem == null || cBaudRate.SelectedItem == null)
                 {
                     throw new ApplicationException("Všechna pole musí být nastavená.");
+                }
+
+                if (bus.isOpen)
+                {
+                    bus.Close();
                 }
 
                 bus.PortName = (string)cPort.SelectedItem;
