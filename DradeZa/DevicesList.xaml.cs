@@ -19,7 +19,7 @@ namespace DradeZa
         {
             // Stays true only while every device reports Initialized. An empty bus leaves it true
             // and starts nothing.
-            bool nonInitialized = true;
+            bool allInitialized = true;
 
             lDevices.Items.Clear();
 
@@ -27,10 +27,10 @@ namespace DradeZa
             {
                 lDevices.Items.Add(dev);
 
-                nonInitialized = nonInitialized && dev.Initialized;
+                allInitialized = allInitialized && dev.Initialized;
             }
 
-            if (!nonInitialized && doInit)
+            if (!allInitialized && doInit)
             {
                 // StartBuses runs off the UI thread so the window does not block. The list is
                 // refreshed back on the dispatcher with doInit false, so devices that stay

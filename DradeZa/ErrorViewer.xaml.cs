@@ -18,19 +18,18 @@ namespace DradeZa
             stopTimer = false;
             
             timer.Change(System.Threading.Timeout.Infinite,TimerInterval);
-            System.Action lambda = null;
 
             for (double i = 1; i > 0 && !stopTimer; i-=0.05){
-                Dispatcher.BeginInvoke(lambda = () => this.Opacity = i);
+                Dispatcher.BeginInvoke(new Action(() => this.Opacity = i));
                 Thread.Sleep(100);    
             }
             if (stopTimer)
             {
-                Dispatcher.BeginInvoke(lambda = () => this.Opacity = 1);
+                Dispatcher.BeginInvoke(new Action(() => this.Opacity = 1));
             }
             else
             {
-                Dispatcher.BeginInvoke(lambda = () => { this.Visibility = Visibility.Hidden; Panel.Children.Clear(); });
+                Dispatcher.BeginInvoke(new Action(() => { this.Visibility = Visibility.Hidden; Panel.Children.Clear(); }));
             }
         }
         private AutoResetEvent autoEvent = new AutoResetEvent(false);

@@ -16,14 +16,14 @@ namespace DradeZa
         {
             ISettingWindow<T> w = GetEditWindow(element.GetType());
             w.Edit(element);
-            return (bool)w.Dialog();
+            return w.Dialog();
         }
 
         internal T CreateElement(System.Type TypeOfElement)
         {
             ISettingWindow<T> w = GetEditWindow(TypeOfElement);
             w.New();
-            return (bool)w.Dialog() ? w.Value : default(T);
+            return w.Dialog() ? w.Value : default(T);
         }
         #endregion
     }

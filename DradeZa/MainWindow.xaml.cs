@@ -36,7 +36,7 @@ namespace DradeZa
 		/// <summary>
 		/// Error list
 		/// </summary>
-		public List<string> aa = new List<string>();
+		public List<string> ErrorList = new List<string>();
 		/// <summary>
 		/// A viewer that is user controlled
 		/// </summary>
@@ -350,7 +350,6 @@ namespace DradeZa
 
 		void viewer_OnDestroyHandler(object sender, EventArgs e)
 		{
-			IViewerElement viewer = (IViewerElement)sender;
 			maingrid.Children.Remove((UIElement)sender);
 		}
 

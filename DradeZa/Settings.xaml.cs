@@ -31,8 +31,8 @@ namespace DradeZa
                 if (!Int32.TryParse(tTime.Text, out time)){
                     throw new ApplicationException("Chyba při převodu intervalu");
                 }
-                if (time < 100){
-                    throw new ApplicationException("Interval menší než " + 100.ToString());
+                if (time < Solronor.MeasureControl.MeasureControl.MinimalRefreshTime){
+                    throw new ApplicationException("Interval menší než " + Solronor.MeasureControl.MeasureControl.MinimalRefreshTime.ToString());
                 }
                 
                 if (!Int32.TryParse(tFreq.Text, out freq))

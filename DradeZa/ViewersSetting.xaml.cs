@@ -77,15 +77,15 @@ namespace DradeZa
 
                 if (cNode.SelectedItem == null || cElement.SelectedItem == null) throw new ApplicationException("Všechny vybírací položky musí být nastavené");
 
-                decimal value, maximum;
+                decimal minimum, maximum;
 
 
                 // Both values are parsed before either is stored, so a bad maximum leaves View
                 // unchanged.
-                if (!decimal.TryParse(tMin.Text, out value)) throw new ApplicationException("Nepodařilo se překódovat minimální hodnotu na číslo");
+                if (!decimal.TryParse(tMin.Text, out minimum)) throw new ApplicationException("Nepodařilo se překódovat minimální hodnotu na číslo");
                 if (!decimal.TryParse(tMax.Text, out maximum)) throw new ApplicationException("Nepodařilo se překódovat maximální hodnotu na číslo");
 
-                View.MinimalValue = value;
+                View.MinimalValue = minimum;
                 View.MaximalValue = maximum;
 
                 // NodeID goes first, so a display rebuilt for a new type is built on the new node.

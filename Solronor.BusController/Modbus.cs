@@ -134,8 +134,7 @@ namespace Solronor.BusController
             bool flag;
             for (int i = 0; i < size; i++)
             {
-                var tbyte = data[i];
-                tempCRC ^= tbyte;
+                tempCRC ^= data[i];
                 for (int j = 0; j < 8; j++)
                 {
                     flag = !((tempCRC & 1) == 0);
@@ -189,8 +188,7 @@ namespace Solronor.BusController
             {
                 // Waits 44 bit times, about four 11-bit characters, before sending. This gives the
                 // silent gap that marks the start of a new RTU frame.
-                var a = (44.0 / BaudRate);
-                NOP(a);
+                NOP(44.0 / BaudRate);
                 UInt32 crc = CountCrc(data);
                 byte[] data2 = new byte[data.Length + 2];
                 data.CopyTo(data2, 0);

@@ -23,9 +23,8 @@ namespace Solronor.Devices
 		{
 			get
 			{
-                Assembly test = System.Reflection.Assembly.GetExecutingAssembly();
 				// The file is expected in the assembly's folder.
-				return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(test.Location), "definice.xml");
+				return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "definice.xml");
 			}
 		}
 
@@ -66,7 +65,7 @@ namespace Solronor.Devices
 
             // Linearization is looked up only when both registers were read; otherwise it stays
             // null and ToString omits it.
-            if ((int?)data00 != null && (int?)data20 != null)
+            if (data00 != null && data20 != null)
             {
                 // Registers become four-digit uppercase hex to match the a0x00 and a0x20
                 // attributes; 0x1F becomes "001F".
@@ -85,10 +84,7 @@ namespace Solronor.Devices
 
             // Every Pristroj element needs typ and verze attributes, or reading Value throws a
             // NullReferenceException.
-            var retval = document.Descendants("Pristroj").Where(b => b.Attribute("typ").Value.ToString() == type && b.Attribute("verze").Value.ToString() == version).ToArray();
-
-
-            return retval;
+            return document.Descendants("Pristroj").Where(b => b.Attribute("typ").Value.ToString() == type && b.Attribute("verze").Value.ToString() == version).ToArray();
 
         }
         private void ParseXElement(XElement device)

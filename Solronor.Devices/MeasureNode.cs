@@ -214,7 +214,7 @@ namespace Solronor.Devices
 
 				// Corrected value is raw times koeficient plus constant; raw 12.5 with koeficient
 				// 2 and constant -1 gives 24.
-				SetValue((decimal)Convert.ToDecimal(device.ReadValue(Channel)) * koeficient + constant);
+				SetValue(Convert.ToDecimal(device.ReadValue(Channel)) * koeficient + constant);
             }
             catch (BadRegisterCountException e)
             {

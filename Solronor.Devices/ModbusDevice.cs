@@ -163,7 +163,7 @@ namespace Solronor.Devices
             var options = ReadUShort(0x1009);
             // Bits 6 and 7 of register 0x1009 give the decimal places, 0 to 3; 0x00C0 gives 3, so
             // DecimalConstant becomes 0.001.
-            options = (ushort)((int)(options >> 6) & 3);
+            options = (ushort)((options >> 6) & 3);
 
             DecimalConstant = 1;
             for (UInt16 i = 0; i < options; i++)
@@ -188,9 +188,9 @@ namespace Solronor.Devices
             Int32 value;
             // Channel 0 reads from register 1; any other channel reads from register 3.
             if (channel == 0)
-                value = (Int32)ReadInt(1);
+                value = ReadInt(1);
             else
-                value = (Int32)ReadInt(3);
+                value = ReadInt(3);
 
             // Raw 12345 with two decimal places gives 123.45.
             return Convert.ToDouble(value * DecimalConstant);

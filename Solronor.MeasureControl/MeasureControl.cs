@@ -41,9 +41,9 @@ namespace Solronor.MeasureControl
                 if (Background == null)
                     return new byte[0];
                 MemoryStream vystup = new MemoryStream();
-                PngBitmapEncoder ts = new PngBitmapEncoder();
-                ts.Frames.Add(BitmapFrame.Create(Background));
-                ts.Save(vystup);
+                PngBitmapEncoder encoder = new PngBitmapEncoder();
+                encoder.Frames.Add(BitmapFrame.Create(Background));
+                encoder.Save(vystup);
                 return vystup.ToArray();
             }
             set
@@ -169,7 +169,7 @@ namespace Solronor.MeasureControl
         /// </summary>
         public void Validate(GetViewerElementDelegate GetView)
         {
-            Each(Nodes, b => b.SetDevices(GetDevices()));
+            Nodes.ForEach(b => b.SetDevices(GetDevices()));
             
             // Stored so that viewers added later through AddViewer get the same callback.
             GetViewAction = GetView;
@@ -180,12 +180,6 @@ namespace Solronor.MeasureControl
             }
         }
 
-        private static void Each<T>(IEnumerable<T> items, Action<T> action)
-        {
-            foreach (var item in items)
-                action(item);
-        }
-        
         public IEnumerable<BusControl> GetBusControllers()
         {
             foreach (BusControl bus in Buses)
@@ -292,7 +286,7 @@ namespace Solronor.MeasureControl
 
         public void StopMeasure()
         {
-            Each(Nodes, b => b.Stop());
+            Nodes.ForEach(b => b.Stop());
             StopLog();
         }
 
@@ -318,7 +312,7 @@ namespace Solronor.MeasureControl
         public void Destroy()
         {
             List<BusControl> busy = new List<BusControl>(Buses);
-            Each(busy, b => RemoveBusControler(b));
+            busy.ForEach(b => RemoveBusControler(b));
         }
 
         /// <summary>
@@ -331,7 +325,7 @@ namespace Solronor.MeasureControl
             // Copies the list because RemoveDevice removes entries from control.DevicesList.
             List<GenericDeviceBase> deviceslist = new List<GenericDeviceBase>();
             deviceslist.AddRange(control.DevicesList);
-            Each(deviceslist, d => RemoveDevice(control, d));
+            deviceslist.ForEach(d => RemoveDevice(control, d));
             Buses.Remove(control);
         }
 
@@ -340,16 +334,16 @@ namespace Solronor.MeasureControl
 
             // Materialised first because RemoveNode changes Nodes.
             List<MeasureNode> nd = new List<MeasureNode>(Nodes.Where(n => n.DeviceID == d.ID));
-            Each(nd, n => RemoveNode(n));
+            nd.ForEach(n => RemoveNode(n));
             control.DevicesList.Remove(d);
         }
 
         public void RemoveNode(MeasureNode node)
         {
-            List<ViewNode> te = new List<ViewNode>(Viewers.Where(b => b.NodeID == node.ID));
-            foreach (ViewNode u in te)
+            List<ViewNode> nodeViewers = new List<ViewNode>(Viewers.Where(b => b.NodeID == node.ID));
+            foreach (ViewNode viewer in nodeViewers)
             {
-                RemoveViewer(u);
+                RemoveViewer(viewer);
             }
             Nodes.Remove(node);
         }
